@@ -1,0 +1,90 @@
+using Microsoft.WindowsAzure.Storage;
+using Microsoft.WindowsAzure.Storage.Blob;
+using System;
+using System.Threading.Tasks;
+using System.IO;
+using Microsoft.WindowsAzure.Storage.Auth;
+using System.Windows.Forms;
+
+namespace VecterLauncher
+{
+    public static class GameFilesBlobAccess
+    {
+        /// <summary>
+        /// Shared by every method here. Downloads build an anonymous client only when none exists,
+        /// so after PostBlob has run they reuse its connection-string client.
+        /// </summary>
+        public static CloudBlobClient cloudBlobClient;
+        public static CloudBlobContainer cloudBlobContainer;
+        public static void LoadConnectionString()
+        {
+
+        }
+
+
+        public static async Task RetreiveBlob(string versionNumber)
+        {
+            // On Windows this gives "<version>\gameFiles.zip", the same blob name PostBlob writes
+            // with an explicit backslash.
+            string fileName = Path.Combine(versionNumber, "gameFiles.zip");
+
+            // Create the blob client.
+            if (cloudBlobClient == null)
+                cloudBlobClient = new CloudBlobClient(new Uri("https://files.blob.example/"));
+
+            // Retrieve reference to a previously created container.
+            if (cloudBlobContainer == null)
+                cloudBlobContainer = cloudBlobClient.GetContainerReference("gamefiles");
+
+            CloudBlockBlob cloudBlockBlob = cloudBlobContainer.GetBlockBlobReference(fileName);
+
+            // Opening the target file fails if its folder is missing, so Updates\<version> must
+            // exist first.
+            if (!Directory.Exists(Path.Combine("Updates", versionNumber)))
+                Directory.CreateDirectory(Path.Combine("Updates", versionNumber));
+
+            await cloudBlockBlob.DownloadToFileAsync(Path.Combine("Updates", fileName), FileMode.Create);
+
+        }
+
+        public static async Task PostBlob(string versionNumber, string storageConnection)
+        {
+            // Always replaces the shared client and container, so later downloads go through this
+            // account too.
+            cloudBlobClient = CloudStorageAccount.Parse(storageConnection).CreateCloudBlobClient();
+            cloudBlobContainer = cloudBlobClient.GetContainerReference("gamefiles");
+
+            var temporaryFileName = versionNumber + "\\gameFiles.zip";
+            CloudBlockBlob blob = cloudBlobContainer.GetBlockBlobReference(temporaryFileName);
+            blob.Properties.ContentType = "application/zip";
+            // Reads gameFiles.zip from the current working directory.
+            await blob.UploadFromFileAsync("gameFiles.zip");
+
+
+
+        }
+        public static async Task GetMusicFile(string filename)
+        {
+            // Serves as both the blob name and the local path, so the file lands in
+            // music\<filename> under the working directory.
+            string fileName = Path.Combine("music", filename);
+
+            // Create the blob client.
+            if (cloudBlobClient == null)
+                cloudBlobClient = new CloudBlobClient(new Uri("https://files.blob.example/"));
+
+            // Retrieve reference to a previously created container.
+            if (cloudBlobContainer == null)
+                cloudBlobContainer = cloudBlobClient.GetContainerReference("gamefiles");
+
+            CloudBlockBlob cloudBlockBlob = cloudBlobContainer.GetBlockBlobReference(fileName);
+
+            // On Windows "Music" and "music" name the same folder.
+            if (!Directory.Exists("Music"))
+                Directory.CreateDirectory("Music");
+
+            await cloudBlockBlob.DownloadToFileAsync(fileName, FileMode.Create);
+
+        }
+    }
+}
