@@ -18,7 +18,9 @@ namespace VecterLauncher
         public static CloudBlobContainer cloudBlobContainer;
         public static void LoadConnectionString()
         {
-
+            string storageConnection = Properties.Settings.Default.StorageConnectionString;
+            if (!string.IsNullOrWhiteSpace(storageConnection))
+                cloudBlobClient = CloudStorageAccount.Parse(storageConnection).CreateCloudBlobClient();
         }
 
 

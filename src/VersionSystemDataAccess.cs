@@ -21,7 +21,9 @@ namespace VecterLauncher
 
         public static void LoadConnectionString()
         {
-
+            string storageConnection = Properties.Settings.Default.StorageConnectionString;
+            if (!string.IsNullOrWhiteSpace(storageConnection))
+                tableClient = CloudStorageAccount.Parse(storageConnection).CreateCloudTableClient();
         }
         /// <summary>
         /// Reads through the SAS client below, while WriteNewEntry writes through its own
@@ -136,7 +138,12 @@ namespace VecterLauncher
 
         public static void LoadConnectionString()
         {
-
+            string storageConnection = Properties.Settings.Default.StorageConnectionString;
+            if (!string.IsNullOrWhiteSpace(storageConnection))
+            {
+                storageAccount = CloudStorageAccount.Parse(storageConnection);
+                tableClient = storageAccount.CreateCloudTableClient();
+            }
         }
         public static async Task<List<LauncherFilesDBEntry>> GetValues()
         {

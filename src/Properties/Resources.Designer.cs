@@ -1,0 +1,32 @@
+namespace VecterLauncher.Properties {
+    
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    internal class Resources {
+        
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        internal static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    resourceMan = new global::System.Resources.ResourceManager("VecterLauncher.Properties.Resources", typeof(Resources).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+        
+        internal static byte[] eurofighterhalf {
+            get {
+                return ((byte[])(ResourceManager.GetObject("eurofighterhalf")));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap Launcher {
+            get {
+                return ((global::System.Drawing.Bitmap)(ResourceManager.GetObject("Launcher")));
+            }
+        }
+    }
+}
