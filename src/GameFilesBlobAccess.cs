@@ -67,8 +67,8 @@ namespace VecterLauncher
         }
         public static async Task GetMusicFile(string filename)
         {
-            // Serves as both the blob name and the local path, so the file lands in
-            // music\<filename> under the working directory.
+            // The blob name; the file lands in Music\<filename> under the working directory, the
+            // folder that CheckMusic and this method create.
             string fileName = Path.Combine("music", filename);
 
             // Create the blob client.
@@ -81,11 +81,10 @@ namespace VecterLauncher
 
             CloudBlockBlob cloudBlockBlob = cloudBlobContainer.GetBlockBlobReference(fileName);
 
-            // On Windows "Music" and "music" name the same folder.
             if (!Directory.Exists("Music"))
                 Directory.CreateDirectory("Music");
 
-            await cloudBlockBlob.DownloadToFileAsync(fileName, FileMode.Create);
+            await cloudBlockBlob.DownloadToFileAsync(Path.Combine("Music", filename), FileMode.Create);
 
         }
     }
