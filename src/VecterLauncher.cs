@@ -120,13 +120,13 @@ namespace VecterLauncher
             FileVersionInfo thisProcessInfo = FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
             string version = thisProcessInfo.ProductVersion;
 
-            if (currentLauncherPath.Contains(@"Updates\" + version + @"\launcherFiles"))
+            if (currentLauncherPath.Contains(Path.Combine("Updates", version, "launcherFiles")))
             {
                 // running overwrite
-                CopyAndOverwriteUpdate(currentLauncherPath, currentLauncherPath.Replace(@"Updates\" + version + @"\launcherFiles", ""));
+                CopyAndOverwriteUpdate(currentLauncherPath, currentLauncherPath.Replace(Path.Combine("Updates", version, "launcherFiles"), ""));
                 try
                 {
-                    Process.Start(Path.Combine(currentLauncherPath.Replace(@"Updates\" + version + @"\launcherFiles", ""), "VecterLauncher.exe"));
+                    Process.Start(Path.Combine(currentLauncherPath.Replace(Path.Combine("Updates", version, "launcherFiles"), ""), "VecterLauncher.exe"));
                 }
                 catch
                 {
@@ -176,6 +176,7 @@ namespace VecterLauncher
                     Application.Exit();
                 }
                 Application.Exit();
+                return;
             }
 
             await SyncGame();
