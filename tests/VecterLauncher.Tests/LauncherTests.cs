@@ -1,0 +1,80 @@
+using System.Diagnostics;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using Xunit;
+
+namespace VecterLauncher.Tests
+{
+    public class LauncherTests
+    {
+        public LauncherTests() { Game.NewAccount(); }
+
+        [Fact]
+        public void Job6_GameStartsWhenTheGameTableIsMissing()
+        {
+            Microsoft.WindowsAzure.Storage.CloudStorageAccount.Parse(Game.Storage).CreateCloudTableClient()
+                .GetTableReference(GameVersionDataAccess.APP_PARAM_TABLE_NAME).DeleteAsync().Wait();
+            string folder = Game.Installed("1.0.0");
+
+            Game.Run(folder);
+
+            Assert.Equal(new[] { Path.Combine(folder, "Vecter.exe") }, Game.Started(folder));
+        }
+
+        [Fact]
+        public void Job2_NewerLauncherIsDownloadedExtractedAndStarted()
+        {
+            string zipFolder = Game.NewFolder(), zip = Path.Combine(zipFolder, "launcherFiles.zip");
+            using (var archive = ZipFile.Open(zip, ZipArchiveMode.Create))
+                archive.CreateEntryFromFile(Game.GameExe, "VecterLauncher.exe");
+            Setup.Program.PublishLauncher(Game.Storage, "9.0.0.0", zip).Wait();
+            string folder = Game.Installed("1.0.0");
+
+            Assert.Equal(0, Game.Run(folder));
+
+            Assert.Equal(new[] { Path.Combine(folder, "Updates", "9.0.0.0", "launcherFiles", "VecterLauncher.exe") }, Game.Started(folder));
+        }
+
+        [Fact]
+        public void Job2_UpdatedLauncherCopiesItselfOverTheGameFolderAndGoesOn()
+        {
+            Game.Publish("1.0.0", true, "full");
+            string folder = Game.Installed("1.0.0");
+            Directory.CreateDirectory(Path.Combine(folder, "Music"));
+            string update = Directory.CreateDirectory(Path.Combine(folder, "Updates", Game.LauncherVersion, "launcherFiles")).FullName;
+            foreach (string file in Directory.GetFiles(Path.GetDirectoryName(Game.LauncherExe)))
+                File.Copy(file, Path.Combine(update, Path.GetFileName(file)));
+
+            Game.Run(folder, Path.Combine(update, "VecterLauncher.exe"));
+
+            Assert.Equal(new[] { Path.Combine(folder, "Vecter.exe") }, Game.Started(folder, 60));
+            Assert.True(File.Exists(Path.Combine(folder, "VecterLauncher.exe")));
+            Assert.False(Directory.Exists(Path.Combine(folder, "Updates")));
+        }
+
+        [Fact]
+        public void Job7_LauncherRefusesWhileTheGameRuns()
+        {
+            Game.Publish("1.1.0", true, "full");
+            string folder = Game.NewFolder(), running = Path.Combine(Game.NewFolder(), "Vecter");
+            File.WriteAllText(Path.Combine(folder, "store.ini"), "job7-store");
+            File.Copy("/bin/sleep", running);
+            Process.Start("chmod", "+x " + running).WaitForExit();
+
+            using (var game = Process.Start(running, "120"))
+            using (var launcher = Game.Start(folder))
+            {
+                var box = Process.Start(new ProcessStartInfo("xdotool", "search --sync --name \"Error while updating!\" key --window %1 Return") { UseShellExecute = false });
+                Assert.True(box.WaitForExit(60000), "no error box");
+                Assert.True(launcher.WaitForExit(60000), "the launcher did not end");
+                game.Kill();
+            }
+
+            Assert.Empty(Game.Started(folder, 3));
+            Assert.Empty(Game.Launches("job7-store"));
+            Assert.False(File.Exists(Path.Combine(folder, "version.json")));
+            Assert.False(Directory.Exists(Path.Combine(folder, "Updates")));
+        }
+    }
+}

@@ -1,0 +1,56 @@
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace VecterLauncher.Tests
+{
+    public class LauncherWindowTests
+    {
+        static T Field<T>(object form, string name) =>
+            (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+
+        [Fact]
+        public void Job1_WindowIsBorderlessWithArtLabelsAndFont()
+        {
+            using (var form = new VecterLauncher())
+            {
+                Assert.Equal(FormBorderStyle.None, form.FormBorderStyle);
+                Assert.Equal(new Size(584, 297), form.ClientSize);
+                Assert.Equal(new Size(584, 297), form.BackgroundImage.Size);
+                Assert.Equal(3, form.Controls.Count);
+                form.InitCustomLabelFont();
+            }
+        }
+
+        [Fact]
+        public void Job9_TickShowsDownloadProgressAndLocalVersion()
+        {
+            string folder = Game.NewFolder();
+            string cwd = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(folder);
+            try
+            {
+                File.WriteAllText("version.json", "{\"VersionNumber\":\"1.2.3\"}");
+                File.WriteAllBytes("part.zip", new byte[1000]);
+                using (var form = new VecterLauncher())
+                {
+                    form.downloadingFileSize = 2000;
+                    form.downloadingFilePath = "part.zip";
+                    form.GetType().GetMethod("timer1_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, null });
+
+                    Assert.StartsWith("50.00% (", Field<Label>(form, "lblFileSize").Text);
+                    Assert.EndsWith(" MB/s)", Field<Label>(form, "lblFileSize").Text);
+                    Assert.Equal("VERSION 1.2.3", Field<Label>(form, "gameVersionLabel").Text);
+                }
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(cwd);
+            }
+        }
+    }
+}
