@@ -26,8 +26,8 @@ namespace VecterLauncher
                 tableClient = CloudStorageAccount.Parse(storageConnection).CreateCloudTableClient();
         }
         /// <summary>
-        /// Reads through the SAS client below, while WriteNewEntry writes through its own
-        /// connection-string client.
+        /// Reads through the client that LoadConnectionString makes (the SAS client below when the
+        /// setting is empty), while WriteNewEntry writes through its own connection-string client.
         /// </summary>
         public static async Task<List<GameFilesDBEntry>> GetValues()
         {
