@@ -41,6 +41,8 @@ namespace VecterLauncher.Setup
 
         public static async Task Init(string storageConnection)
         {
+            // Not DeleteIfExistsAsync: under Mono it was seen to return before its DELETE was sent,
+            // which then removed the table created after it.
             var account = CloudStorageAccount.Parse(storageConnection);
             foreach (string name in new[] { GameVersionDataAccess.APP_PARAM_TABLE_NAME, LauncherVersionDataAccess.APP_PARAM_TABLE_NAME })
             {
