@@ -15,7 +15,7 @@ namespace VecterLauncher
         public static CloudTableClient tableClient;
         public static CloudTable table;
         /// <summary>
-        /// Static and reused across calls, and cleared only after a batch succeeds.
+        /// Static and reused across calls, and cleared at the end of each call, whether its batch succeeds or not.
         /// </summary>
         public static TableBatchOperation tableBatchOperations = new TableBatchOperation();
 
@@ -106,18 +106,17 @@ namespace VecterLauncher
                 var storageAccount = CloudStorageAccount.Parse(storageConnection);
                 Microsoft.WindowsAzure.Storage.Table.CloudTableClient tableClient = storageAccount.CreateCloudTableClient();
                 Microsoft.WindowsAzure.Storage.Table.CloudTable newTable = tableClient.GetTableReference(APP_PARAM_TABLE_NAME);
-                // If this throws, the entry stays queued and is sent again along with the next
-                // call's entry.
                 await newTable.ExecuteBatchAsync(tableBatchOperations);
-
-
-                tableBatchOperations = new TableBatchOperation();
 
 
             }
             catch (StorageException)
             {
                 throw;
+            }
+            finally
+            {
+                tableBatchOperations = new TableBatchOperation();
             }
 
         }

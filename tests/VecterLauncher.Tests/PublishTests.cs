@@ -39,6 +39,20 @@ namespace VecterLauncher.Tests
         }
 
         [Fact]
+        public void Job10_FailedWriteIsNotSentAgainWithTheRetry()
+        {
+            var table = Microsoft.WindowsAzure.Storage.CloudStorageAccount.Parse(Game.Storage).CreateCloudTableClient()
+                .GetTableReference(GameVersionDataAccess.APP_PARAM_TABLE_NAME);
+            table.DeleteAsync().Wait();
+            Assert.ThrowsAny<System.Exception>(() => GameVersionDataAccess.WriteNewEntry(Game.Storage, "1.0.0", 1, true).Wait());
+            table.CreateAsync().Wait();
+
+            GameVersionDataAccess.WriteNewEntry(Game.Storage, "1.0.0", 2, true).Wait();
+
+            Assert.Equal(2, GameVersionDataAccess.GetValues().Result.Single().FileSizeInBytes);
+        }
+
+        [Fact]
         public void Job10_NonNumericVersionThrowsAndWritesNothing()
         {
             var error = Assert.ThrowsAny<System.Exception>(() => GameVersionDataAccess.WriteNewEntry(Game.Storage, "1.x.0", 1, true).Wait());
