@@ -68,6 +68,7 @@ namespace VecterLauncher
             if (IsGameRunning())
             {
                 RevertToOriginalVersion("Vecter is already running. Please close Vecter and try again");
+                return;
             }
 
             AnyFileLocked(".");
@@ -138,6 +139,7 @@ namespace VecterLauncher
                     Application.Exit();
                 }
                 Application.Exit();
+                return;
             }
             else
             {

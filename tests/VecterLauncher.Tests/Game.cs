@@ -69,6 +69,14 @@ namespace VecterLauncher.Tests
             }
         }
 
+        /// <summary>Answers the launcher's "Error while updating!" box, then waits for the launcher to end.</summary>
+        public static void AnswerErrorBox(Process launcher)
+        {
+            var box = Process.Start(new ProcessStartInfo("timeout", "60 xdotool search --sync --name \"Error while updating!\" key --window %1 Return") { UseShellExecute = false });
+            Assert.True(box.WaitForExit(70000) && box.ExitCode == 0, "no error box");
+            Assert.True(launcher.WaitForExit(60000), "the launcher did not end");
+        }
+
         /// <summary>The exes that recorded their start in the folder, after waiting up to 30 s for the first.</summary>
         public static string[] Started(string folder, int seconds = 30)
         {

@@ -59,22 +59,22 @@ namespace VecterLauncher.Tests
             Game.Publish("1.1.0", true, "full");
             string folder = Game.NewFolder(), running = Path.Combine(Game.NewFolder(), "Vecter");
             File.WriteAllText(Path.Combine(folder, "store.ini"), "job7-store");
+            Directory.CreateDirectory(Path.Combine(folder, "Updates", "1.1.0"));
+            File.WriteAllText(Path.Combine(folder, "Updates", "1.1.0", "gameFiles.zip"), "left over");
             File.Copy("/bin/sleep", running);
             Process.Start("chmod", "+x " + running).WaitForExit();
 
             using (var game = Process.Start(running, "120"))
             using (var launcher = Game.Start(folder))
             {
-                var box = Process.Start(new ProcessStartInfo("xdotool", "search --sync --name \"Error while updating!\" key --window %1 Return") { UseShellExecute = false });
-                Assert.True(box.WaitForExit(60000), "no error box");
-                Assert.True(launcher.WaitForExit(60000), "the launcher did not end");
+                Game.AnswerErrorBox(launcher);
                 game.Kill();
             }
 
             Assert.Empty(Game.Started(folder, 3));
             Assert.Empty(Game.Launches("job7-store"));
             Assert.False(File.Exists(Path.Combine(folder, "version.json")));
-            Assert.False(Directory.Exists(Path.Combine(folder, "Updates")));
+            Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(folder, "Updates")));
         }
     }
 }
