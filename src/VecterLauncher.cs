@@ -154,31 +154,38 @@ namespace VecterLauncher
                 }
             }
 
-            List<LauncherFilesDBEntry> versions = await LauncherVersionDataAccess.GetValues();
-            if (versions.OrderBy(o => long.Parse(o.RowKey)).Last().VersionNumber != version)
+            try
             {
-                version = versions.OrderBy(o => long.Parse(o.RowKey)).Last().VersionNumber;
-
-                string downloadPath = Path.Combine("Updates", version, "launcherFiles.zip");
-                await LauncherFilesBlobAccess.RetreiveBlob(version);
-
-                ZipFile.ExtractToDirectory(Path.Combine("Updates", version, "launcherFiles.zip"), Path.Combine("Updates", version, "launcherFiles"));
-                String exeFilePath = Path.Combine("Updates", version, "launcherFiles", "VecterLauncher.exe");
-                try
+                List<LauncherFilesDBEntry> versions = await LauncherVersionDataAccess.GetValues();
+                if (versions.OrderBy(o => long.Parse(o.RowKey)).Last().VersionNumber != version)
                 {
-                    Process.Start(exeFilePath);
-                }
-                catch
-                {
-                    ProcessStartInfo processInfo = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName)
+                    version = versions.OrderBy(o => long.Parse(o.RowKey)).Last().VersionNumber;
+
+                    string downloadPath = Path.Combine("Updates", version, "launcherFiles.zip");
+                    await LauncherFilesBlobAccess.RetreiveBlob(version);
+
+                    ZipFile.ExtractToDirectory(Path.Combine("Updates", version, "launcherFiles.zip"), Path.Combine("Updates", version, "launcherFiles"));
+                    String exeFilePath = Path.Combine("Updates", version, "launcherFiles", "VecterLauncher.exe");
+                    try
                     {
-                        Verb = "runas"
-                    };
-                    Process.Start(processInfo);
+                        Process.Start(exeFilePath);
+                    }
+                    catch
+                    {
+                        ProcessStartInfo processInfo = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName)
+                        {
+                            Verb = "runas"
+                        };
+                        Process.Start(processInfo);
+                        Application.Exit();
+                    }
                     Application.Exit();
+                    return;
                 }
-                Application.Exit();
-                return;
+            }
+            catch (Exception)
+            {
+                // The launcher's versions can't be had: go on with this launcher.
             }
 
             await SyncGame();

@@ -11,10 +11,11 @@ namespace VecterLauncher.Tests
         public LauncherTests() { Game.NewAccount(); }
 
         [Fact]
-        public void Job6_GameStartsWhenTheGameTableIsMissing()
+        public void Job6_GameStartsWhenTheTablesAreMissing()
         {
-            Microsoft.WindowsAzure.Storage.CloudStorageAccount.Parse(Game.Storage).CreateCloudTableClient()
-                .GetTableReference(GameVersionDataAccess.APP_PARAM_TABLE_NAME).DeleteAsync().Wait();
+            foreach (string table in new[] { GameVersionDataAccess.APP_PARAM_TABLE_NAME, LauncherVersionDataAccess.APP_PARAM_TABLE_NAME })
+                Microsoft.WindowsAzure.Storage.CloudStorageAccount.Parse(Game.Storage).CreateCloudTableClient()
+                    .GetTableReference(table).DeleteAsync().Wait();
             string folder = Game.Installed("1.0.0");
 
             Game.Run(folder);
