@@ -15,6 +15,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Microsoft.WindowsAzure.Storage;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -265,12 +266,16 @@ namespace VecterLauncher
                 await CheckMusic();
                 await StartGame();
             }
-            catch (Exception e)
+            catch (StorageException e)
             {
                 ChangeStatusText("CANNOT REACH GAME SERVER. WILL START CURRENT GAME VERSION...");
                 Thread.Sleep(3000);
 
                 await StartGame();
+            }
+            catch (Exception e)
+            {
+                RevertToOriginalVersion(e.Message);
             }
         }
 

@@ -77,5 +77,22 @@ namespace VecterLauncher.Tests
             Assert.False(File.Exists(Path.Combine(folder, "version.json")));
             Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(folder, "Updates")));
         }
+
+        [Fact]
+        public void Job3_FailedUpdatePutsTheVersionBackAndDoesNotStartTheGame()
+        {
+            Game.Publish("1.1.0", true, "full");
+            string zipFolder = Game.NewFolder();
+            File.WriteAllText(Path.Combine(zipFolder, "gameFiles.zip"), "not a zip");
+            Game.InFolder(zipFolder, () => Setup.Program.PublishGame(Game.Storage, "1.2.0", false).Wait());
+            string folder = Game.Installed("1.0.0");
+
+            using (var launcher = Game.Start(folder))
+                Game.AnswerErrorBox(launcher);
+
+            Assert.Empty(Game.Started(folder, 3));
+            Assert.Equal("{\"VersionNumber\":\"1.0.0\"}", File.ReadAllText(Path.Combine(folder, "version.json")));
+            Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(folder, "Updates")));
+        }
     }
 }
