@@ -535,7 +535,7 @@ namespace VecterLauncher
 
         private void timer1_Tick(object sender, EventArgs e)
         {
-            if (downloadingFileSize == null)
+            if (downloadingFileSize == null || !File.Exists(downloadingFilePath))
             {
                 lblFileSize.Text = "";
             } else

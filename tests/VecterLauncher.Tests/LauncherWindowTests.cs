@@ -38,13 +38,19 @@ namespace VecterLauncher.Tests
                 File.WriteAllBytes("part.zip", new byte[1000]);
                 using (var form = new VecterLauncher())
                 {
+                    var tick = form.GetType().GetMethod("timer1_Tick", BindingFlags.NonPublic | BindingFlags.Instance);
                     form.downloadingFileSize = 2000;
                     form.downloadingFilePath = "part.zip";
-                    form.GetType().GetMethod("timer1_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, null });
+                    tick.Invoke(form, new object[] { null, null });
 
                     Assert.StartsWith("50.00% (", Field<Label>(form, "lblFileSize").Text);
                     Assert.EndsWith(" MB/s)", Field<Label>(form, "lblFileSize").Text);
                     Assert.Equal("VERSION 1.2.3", Field<Label>(form, "gameVersionLabel").Text);
+
+                    // The next download's file is not there yet.
+                    form.downloadingFilePath = "next.zip";
+                    tick.Invoke(form, new object[] { null, null });
+                    Assert.Equal("", Field<Label>(form, "lblFileSize").Text);
                 }
             }
             finally
