@@ -304,7 +304,7 @@ namespace VecterLauncher
 
             if (!File.Exists("Vecter.exe.1"))
             {
-                var fs = File.Create("Vecter.exe.1");
+                File.Create("Vecter.exe.1").Close();
             }
 
             await Task.WhenAny(
@@ -331,7 +331,7 @@ namespace VecterLauncher
             var hashString = ComputeSha256Hash("YOUR_SHARED_SECRET");
 
             var url = "http://localhost:7071/api/PostGameLaunched?store=" + storeId + "&macAddress=" + GetMacAddress() + "&ga="+ hashString;
-            HttpPost(url, "");
+            await Task.Run(() => HttpPost(url, ""));
         }
 
         public string GetMacAddress()
