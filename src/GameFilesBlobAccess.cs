@@ -56,8 +56,8 @@ namespace VecterLauncher
             cloudBlobClient = CloudStorageAccount.Parse(storageConnection).CreateCloudBlobClient();
             cloudBlobContainer = cloudBlobClient.GetContainerReference("gamefiles");
 
-            var temporaryFileName = versionNumber + "\\gameFiles.zip";
-            CloudBlockBlob blob = cloudBlobContainer.GetBlockBlobReference(temporaryFileName);
+            var fileName = versionNumber + "\\gameFiles.zip";
+            CloudBlockBlob blob = cloudBlobContainer.GetBlockBlobReference(fileName);
             blob.Properties.ContentType = "application/zip";
             // Reads gameFiles.zip from the current working directory.
             await blob.UploadFromFileAsync("gameFiles.zip");

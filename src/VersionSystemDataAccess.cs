@@ -33,7 +33,7 @@ namespace VecterLauncher
         {
             try
             {
-                List<GameFilesDBEntry> leaderboardEntries = new List<GameFilesDBEntry>();
+                List<GameFilesDBEntry> entries = new List<GameFilesDBEntry>();
 
                 if (tableClient == null)
                     tableClient = new CloudTableClient(new Uri("https://files.table.example/"), new StorageCredentials(@"<SAS_TOKEN>"));
@@ -58,11 +58,11 @@ namespace VecterLauncher
                 {
                     TableQuerySegment<GameFilesDBEntry> resultSegment = await table.ExecuteQuerySegmentedAsync(query, token);
                     token = resultSegment.ContinuationToken;
-                    leaderboardEntries.AddRange(resultSegment.Results);
+                    entries.AddRange(resultSegment.Results);
                 }
                 while (token != null);
 
-                return leaderboardEntries;
+                return entries;
             }
             catch (Exception x)
             {
@@ -148,7 +148,7 @@ namespace VecterLauncher
         {
             try
             {
-                List<LauncherFilesDBEntry> leaderboardEntries = new List<LauncherFilesDBEntry>();
+                List<LauncherFilesDBEntry> entries = new List<LauncherFilesDBEntry>();
 
                 if (tableClient == null)
                     tableClient = new CloudTableClient(new Uri("https://files.table.example/"), new StorageCredentials(@"<SAS_TOKEN>"));
@@ -169,11 +169,11 @@ namespace VecterLauncher
                 {
                     TableQuerySegment<LauncherFilesDBEntry> resultSegment = await table.ExecuteQuerySegmentedAsync(query, token);
                     token = resultSegment.ContinuationToken;
-                    leaderboardEntries.AddRange(resultSegment.Results);
+                    entries.AddRange(resultSegment.Results);
                 }
                 while (token != null);
 
-                return leaderboardEntries;
+                return entries;
             }
             catch (Exception x)
             {
