@@ -119,7 +119,7 @@ namespace VecterLauncher
         private async void SyncLauncher()
         {
             String currentLauncherPath = AppContext.BaseDirectory;
-            FileVersionInfo thisProcessInfo = FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
+            FileVersionInfo thisProcessInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
             string version = thisProcessInfo.ProductVersion;
 
             if (currentLauncherPath.Contains(Path.Combine("Updates", version, "launcherFiles")))
@@ -162,7 +162,6 @@ namespace VecterLauncher
                 {
                     version = versions.OrderBy(o => long.Parse(o.RowKey)).Last().VersionNumber;
 
-                    string downloadPath = Path.Combine("Updates", version, "launcherFiles.zip");
                     await LauncherFilesBlobAccess.RetreiveBlob(version);
 
                     ZipFile.ExtractToDirectory(Path.Combine("Updates", version, "launcherFiles.zip"), Path.Combine("Updates", version, "launcherFiles"));
@@ -266,7 +265,7 @@ namespace VecterLauncher
                 await CheckMusic();
                 await StartGame();
             }
-            catch (StorageException e)
+            catch (StorageException)
             {
                 ChangeStatusText("CANNOT REACH GAME SERVER. WILL START CURRENT GAME VERSION...");
                 Thread.Sleep(3000);
@@ -291,10 +290,10 @@ namespace VecterLauncher
                 streamWriter.Flush();
                 streamWriter.Close();  
             }
-            var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+            var httpResponse = httpWebRequest.GetResponse();
             using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
             {
-                var result = streamReader.ReadToEnd();
+                streamReader.ReadToEnd();
             }
         }
 
@@ -553,7 +552,7 @@ namespace VecterLauncher
 
                 lastValue = file.Length;
 
-                lblFileSize.Text = ((((float)file.Length / downloadingFileSize.Value) * 100.0f)).ToString("0.00") + "% (" + (currentMegabytesPerSecond).ToString("0.000") + " MB/s)";
+                lblFileSize.Text = ((float)file.Length / downloadingFileSize.Value * 100.0f).ToString("0.00") + "% (" + currentMegabytesPerSecond.ToString("0.000") + " MB/s)";
             }
 
             var gVersion = new GameVersion();

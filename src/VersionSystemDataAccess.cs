@@ -64,7 +64,7 @@ namespace VecterLauncher
 
                 return entries;
             }
-            catch (Exception x)
+            catch (Exception)
             {
                 throw;
             }
@@ -76,9 +76,9 @@ namespace VecterLauncher
             try
             {
                 // A non-numeric part throws FormatException here.
-                List<int> splitValues = versionNumber.Split('.').Select((string s) => { return int.Parse(s); }).ToList();
+                List<int> splitValues = versionNumber.Split('.').Select(s => int.Parse(s)).ToList();
 
-                List<string> formatted = splitValues.Select((int s) => { return s.ToString("0000"); }).ToList();
+                List<string> formatted = splitValues.Select(s => s.ToString("0000")).ToList();
 
                 // Each part is padded to four digits and the parts are joined, so "1.2.10" gives
                 // "000100020010", which parses as 100020010. Parts above 9999 keep all their
@@ -104,8 +104,8 @@ namespace VecterLauncher
 
 
                 var storageAccount = CloudStorageAccount.Parse(storageConnection);
-                Microsoft.WindowsAzure.Storage.Table.CloudTableClient tableClient = storageAccount.CreateCloudTableClient();
-                Microsoft.WindowsAzure.Storage.Table.CloudTable newTable = tableClient.GetTableReference(APP_PARAM_TABLE_NAME);
+                CloudTableClient tableClient = storageAccount.CreateCloudTableClient();
+                CloudTable newTable = tableClient.GetTableReference(APP_PARAM_TABLE_NAME);
                 await newTable.ExecuteBatchAsync(tableBatchOperations);
 
 
@@ -175,7 +175,7 @@ namespace VecterLauncher
 
                 return entries;
             }
-            catch (Exception x)
+            catch (Exception)
             {
                 throw;
             }
