@@ -39,7 +39,7 @@ namespace VecterLauncher.Tests
             return folder;
         }
 
-        /// <summary>Publishes that folder plus data.txt as a game version, through job 10's calls.</summary>
+        /// <summary>Publishes that folder plus data.txt as a game version, through the set-up stand-in's PublishGame.</summary>
         public static void Publish(string version, bool full, string data)
         {
             string files = Installed(version), folder = NewFolder();

@@ -28,7 +28,7 @@ namespace VecterLauncher.Tests
 
             Folder = Game.NewFolder();
             File.WriteAllText(Path.Combine(Folder, "version.json"), "{\"VersionNumber\":\"0.9.0\"}");
-            File.WriteAllText(Path.Combine(Folder, "store.ini"), "job5-store");
+            File.WriteAllText(Path.Combine(Folder, "store.ini"), "reported-store");
             Game.Run(Folder);
             Started = Game.Started(Folder);
         }
@@ -46,7 +46,7 @@ namespace VecterLauncher.Tests
         public LauncherRunTests(LauncherRun run) { this.run = run; }
 
         [Fact]
-        public void Job3_FullVersionThenPatchAreApplied()
+        public void FullVersionThenPatchAreApplied()
         {
             Assert.Equal("patch", File.ReadAllText(Path.Combine(run.Folder, "data.txt")));
             Assert.Equal("{\"VersionNumber\":\"1.1.0\"}", File.ReadAllText(Path.Combine(run.Folder, "version.json")));
@@ -54,16 +54,16 @@ namespace VecterLauncher.Tests
         }
 
         [Fact]
-        public void Job4_SongsAreDownloadedIntoMusic()
+        public void SongsAreDownloadedIntoMusic()
         {
             foreach (string song in Songs)
                 Assert.Equal(song, File.ReadAllText(Path.Combine(run.Folder, "Music", song)));
         }
 
         [Fact]
-        public void Job5_LaunchIsReportedAndGameStarted()
+        public void LaunchIsReportedAndGameStarted()
         {
-            var launch = Game.Launches("job5-store").Single();
+            var launch = Game.Launches("reported-store").Single();
             Assert.NotEmpty((string)launch["macAddress"]);
             Assert.Matches("^[0-9a-f]{64}$", (string)launch["ga"]);
             Assert.True(File.Exists(Path.Combine(run.Folder, "Vecter.exe.1")));

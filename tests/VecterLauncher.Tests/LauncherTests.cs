@@ -11,7 +11,7 @@ namespace VecterLauncher.Tests
         public LauncherTests() { Game.NewAccount(); }
 
         [Fact]
-        public void Job6_GameStartsWhenTheTablesAreMissing()
+        public void GameStartsWhenTheTablesAreMissing()
         {
             foreach (string table in new[] { GameVersionDataAccess.APP_PARAM_TABLE_NAME, LauncherVersionDataAccess.APP_PARAM_TABLE_NAME })
                 Microsoft.WindowsAzure.Storage.CloudStorageAccount.Parse(Game.Storage).CreateCloudTableClient()
@@ -24,7 +24,7 @@ namespace VecterLauncher.Tests
         }
 
         [Fact]
-        public void Job2_NewerLauncherIsDownloadedExtractedAndStarted()
+        public void NewerLauncherIsDownloadedExtractedAndStarted()
         {
             string zipFolder = Game.NewFolder(), zip = Path.Combine(zipFolder, "launcherFiles.zip");
             using (var archive = ZipFile.Open(zip, ZipArchiveMode.Create))
@@ -38,7 +38,7 @@ namespace VecterLauncher.Tests
         }
 
         [Fact]
-        public void Job2_UpdatedLauncherCopiesItselfOverTheGameFolderAndGoesOn()
+        public void UpdatedLauncherCopiesItselfOverTheGameFolderAndGoesOn()
         {
             Game.Publish("1.0.0", true, "full");
             string folder = Game.Installed("1.0.0");
@@ -55,11 +55,11 @@ namespace VecterLauncher.Tests
         }
 
         [Fact]
-        public void Job7_LauncherRefusesWhileTheGameRuns()
+        public void LauncherRefusesWhileTheGameRuns()
         {
             Game.Publish("1.1.0", true, "full");
             string folder = Game.NewFolder(), running = Path.Combine(Game.NewFolder(), "Vecter");
-            File.WriteAllText(Path.Combine(folder, "store.ini"), "job7-store");
+            File.WriteAllText(Path.Combine(folder, "store.ini"), "refused-store");
             Directory.CreateDirectory(Path.Combine(folder, "Updates", "1.1.0"));
             File.WriteAllText(Path.Combine(folder, "Updates", "1.1.0", "gameFiles.zip"), "left over");
             File.Copy("/bin/sleep", running);
@@ -73,13 +73,13 @@ namespace VecterLauncher.Tests
             }
 
             Assert.Empty(Game.Started(folder, 3));
-            Assert.Empty(Game.Launches("job7-store"));
+            Assert.Empty(Game.Launches("refused-store"));
             Assert.False(File.Exists(Path.Combine(folder, "version.json")));
             Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(folder, "Updates")));
         }
 
         [Fact]
-        public void Job3_FailedUpdatePutsTheVersionBackAndDoesNotStartTheGame()
+        public void FailedUpdatePutsTheVersionBackAndDoesNotStartTheGame()
         {
             Game.Publish("1.1.0", true, "full");
             string zipFolder = Game.NewFolder();

@@ -14,7 +14,7 @@ namespace VecterLauncher.Tests
             (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 
         [Fact]
-        public void Job1_WindowIsBorderlessWithArtLabelsAndFont()
+        public void WindowIsBorderlessWithArtLabelsAndFont()
         {
             using (var form = new VecterLauncher())
             {
@@ -27,7 +27,7 @@ namespace VecterLauncher.Tests
         }
 
         [Fact]
-        public void Job9_TickShowsDownloadProgressAndLocalVersion()
+        public void TickShowsDownloadProgressAndLocalVersion()
         {
             string folder = Game.NewFolder();
             string cwd = Directory.GetCurrentDirectory();

@@ -15,7 +15,7 @@ namespace VecterLauncher.Tests
         }
 
         [Fact]
-        public void Job10_PublishedVersionIsFoundAndDownloadedByTheLauncher()
+        public void PublishedVersionIsFoundAndDownloadedByTheLauncher()
         {
             string folder = Game.NewFolder();
             Game.InFolder(folder, () =>
@@ -39,7 +39,7 @@ namespace VecterLauncher.Tests
         }
 
         [Fact]
-        public void Job10_FailedWriteIsNotSentAgainWithTheRetry()
+        public void FailedWriteIsNotSentAgainWithTheRetry()
         {
             var table = Microsoft.WindowsAzure.Storage.CloudStorageAccount.Parse(Game.Storage).CreateCloudTableClient()
                 .GetTableReference(GameVersionDataAccess.APP_PARAM_TABLE_NAME);
@@ -53,7 +53,7 @@ namespace VecterLauncher.Tests
         }
 
         [Fact]
-        public void Job10_NonNumericVersionThrowsAndWritesNothing()
+        public void NonNumericVersionThrowsAndWritesNothing()
         {
             var error = Assert.ThrowsAny<System.Exception>(() => GameVersionDataAccess.WriteNewEntry(Game.Storage, "1.x.0", 1, true).Wait());
             Assert.IsType<System.FormatException>(error.InnerException);
