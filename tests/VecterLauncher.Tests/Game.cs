@@ -26,7 +26,11 @@ namespace VecterLauncher.Tests
         /// <summary>The account set up anew, with a LauncherFiles row of the launcher's own version.</summary>
         public static void NewAccount()
         {
-            Setup.Program.Init(Storage).Wait();
+            // Under Mono a request now and then fails after Azurite has done it, and the storage
+            // client's retry then meets 404 or 409: the set-up is then done again.
+            for (int tries = 1; ; tries++)
+                try { Setup.Program.Init(Storage).Wait(); break; }
+                catch (AggregateException) when (tries < 3) { }
             Setup.Program.PublishLauncher(Storage, LauncherVersion, null).Wait();
         }
 
